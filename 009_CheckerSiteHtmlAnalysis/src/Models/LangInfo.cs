@@ -1,0 +1,56 @@
+using Checker.Site.HtmlAnalysis.Extensions;
+using HtmlAgilityPack;
+using System;
+
+namespace Checker.Site.HtmlAnalysis.Models
+{
+    /// <summary>
+    /// Информация о языке
+    /// </summary>
+    public class LangInfo : IComparable
+    {
+        #region Properties
+        /// <summary>
+        /// Код
+        /// </summary>
+        public string[] LangCode { get; set; }
+        /// <summary>
+        /// Язык
+        /// </summary>
+        public string Language { get; set; }
+        #endregion
+        #region Methods
+        /// <summary>
+        /// ToString
+        /// </summary>
+        /// <returns></returns>
+        public override string ToString()
+        {
+            return string.Format("{0}", Language);
+        }
+        /// <summary>
+        /// Метод для сортировки
+        /// </summary>
+        /// <param name="obj">объект для сравнения</param>
+        /// <returns></returns>
+        public int CompareTo(object obj)
+        {
+            // Any value that is not a LangInfo, or one with no codes, sorts before this one.
+            var projLang = obj as LangInfo;
+            if (projLang == null || projLang.LangCode == null || projLang.LangCode.Length == 0)
+            {
+                return 1;
+            }
+            // A null own code list sorts first, but an empty own array reaches the index below and
+            // throws.
+            if (this.LangCode == null)
+            {
+                return -1;
+            }
+            // Only the first code is compared, with culture-sensitive string ordering; later codes
+            // never affect the sort.
+            return this.LangCode[0].CompareTo(projLang.LangCode[0]); 
+        }
+        #endregion
+    }
+}
