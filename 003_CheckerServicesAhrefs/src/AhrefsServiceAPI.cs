@@ -50,7 +50,7 @@ namespace Checker.Services.Ahrefs
             if (Constants.METRICS_EXTENDED_KEYS.Contains(parameter)) //metrics_extended
             {
                 // The URL is escaped before it goes into the target query field.
-                var ahrefs = GetAhrefsData<AhrefsMetricsExtendedData>(String.Format(Constants.API_METRICS_EXTENDED_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key));
+                var ahrefs = GetAhrefsData<AhrefsMetricsExtendedData>(String.Format(Constants.API_METRICS_EXTENDED_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key), proxy);
                 if (ahrefs != null && ahrefs.Metrics != null)
                 {
                     result.Refdomains = ahrefs.Metrics.Refdomains;
@@ -63,7 +63,7 @@ namespace Checker.Services.Ahrefs
             }
             else if (Constants.DOMAIN_RATING_KEYS.Contains(parameter)) // domain_rating
             {
-                var ahrefs = GetAhrefsData<AhrefsDomainRatingData>(String.Format(Constants.API_DOMAIN_RATING_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key));
+                var ahrefs = GetAhrefsData<AhrefsDomainRatingData>(String.Format(Constants.API_DOMAIN_RATING_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key), proxy);
                 if (ahrefs != null && ahrefs.Domain != null)
                 {
                     result.Domain_Rating = ahrefs.Domain.Domain_Rating;
@@ -73,7 +73,7 @@ namespace Checker.Services.Ahrefs
             }
             else if (Constants.METRICS_KEYS.Contains(parameter)) // metrics
             {
-                var ahrefs = GetAhrefsData<AhrefsMetricsData>(String.Format(Constants.API_METRICS_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key));
+                var ahrefs = GetAhrefsData<AhrefsMetricsData>(String.Format(Constants.API_METRICS_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key), proxy);
                 if (ahrefs != null && ahrefs.Metrics != null)
                 {
                     result.Backlinks = ahrefs.Metrics.Backlinks;
@@ -98,7 +98,7 @@ namespace Checker.Services.Ahrefs
             }
             else if (Constants.RANK_KEYS.Contains(parameter)) // rank
             {
-                var ahrefs = GetAhrefsData<AhrefsRankData>(String.Format(Constants.API_AHREFS_RANK_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key));
+                var ahrefs = GetAhrefsData<AhrefsRankData>(String.Format(Constants.API_AHREFS_RANK_QUERY, Uri.EscapeDataString(url.Url), GetMode(), _api_key), proxy);
                 if (ahrefs != null && ahrefs.Pages != null)
                 {
                     // Only a page whose Url equals the requested URL exactly counts. The service
@@ -142,16 +142,17 @@ namespace Checker.Services.Ahrefs
         }
 
         /// <summary>
-        /// Downloads and deserializes with a 30000 ms (30 s) timeout. Every exception is swallowed,
-        /// and an empty body also yields null, so callers must check for null.
+        /// Downloads and deserializes with a 30000 ms (30 s) timeout, through the proxy when one is
+        /// given. Every exception is swallowed, and an empty body also yields null, so callers
+        /// must check for null.
         /// </summary>
-        private static T GetAhrefsData<T>(string query) where T : class
+        private static T GetAhrefsData<T>(string query, WebProxy proxy = null) where T : class
         {
             try
             {
                 string result = string.Empty;
 
-                using (var webClient = new WebDownload(30000))
+                using (var webClient = new WebDownload(30000, proxy))
                     result = webClient.DownloadString(query);
 
                 if (!string.IsNullOrEmpty(result))
