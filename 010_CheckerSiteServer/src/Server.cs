@@ -98,6 +98,10 @@ namespace Checker.Site.Server
             data.PARAMETERS = url.Parameters;
 
             NewResult(data);
+
+            // Located servers are grouped only after their own result has been raised.
+            if (_find_subnet && data.ISVALID)
+                CheckSubnet(data);
         }
 
         private ServerData GetServerData(UrlAnalysis url)
