@@ -14,6 +14,11 @@ namespace Checker.Utils.WebUtils
         ToLower = 8,
         WOLastSlash = 16,
         LastSlash = 32,
-        Domain = WOhttp | WOfragments | WOwww | ToLower
+        WOpath = 64,
+        Domain = WOhttp | WOfragments | WOwww | ToLower,
+        HTTP_WWW = Domain | WOLastSlash,
+        clear_protocol_www = WOhttp | WOwww,
+        NoFull = WOhttp | WOwww | WOLastSlash,
+        Host = WOhttp | WOpath | ToLower
     }
 }

@@ -1,4 +1,4 @@
-using RobotsTxt;
+using NSRobotsTxt;
 using System;
 using System.Collections.Generic;
 

@@ -1,0 +1,9 @@
+namespace Checker.Common
+{
+    /// <summary>
+    /// Общие перечисления модулей
+    /// </summary>
+    public static class Enumerations
+    {
+    }
+}
