@@ -1,0 +1,2 @@
+<?xml version="1.0" encoding="UTF-8"?>
+<links_getStats_response xmlns="http://api.facebook.com/1.0/"><link_stat><url>example.com</url><normalized_url>http://www.example.com/</normalized_url><share_count>120</share_count><like_count>45</like_count><comment_count>10</comment_count><total_count>175</total_count><click_count>3</click_count><comments_fbid>101</comments_fbid><commentsbox_count>0</commentsbox_count></link_stat></links_getStats_response>
