@@ -50,5 +50,4 @@ grep -q ready "$work/web.log" || { cat "$work/web.log" >&2; exit 1; }
 set +e
 ip netns exec "$name" "$@"
 rc=$?
-[ -z "${WEB_LOG:-}" ] || cat "$work/web.log" >&2
 exit $rc
