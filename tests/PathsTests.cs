@@ -4,6 +4,8 @@ using Checker.Models;
 using Checker.SE.Bing;
 using Checker.SE.Bing.Models;
 using Checker.Service.Serpstat;
+using Checker.Services.Ahrefs;
+using Checker.Services.Ahrefs.Models;
 using Checker.Site.HtmlAnalysis.Models;
 using Checker.Site.Server.Models;
 using Checker.Site.Whois;
@@ -106,6 +108,15 @@ namespace Checker.Tests
         {
             Assert.True(ModuleRunner.Single<BingData>(Bing(1, "127.0.0.1:80"), new[] { "e7d5352a" }, "http://example.com/").ISVALID);
             Assert.False(ModuleRunner.Single<BingData>(Bing(1, "127.0.0.1:9"), new[] { "e7d5352a" }, "http://example.com/").ISVALID);
+        }
+
+        [Fact]
+        public void AhrefsRequestsGoThroughTheProxyHandedOut()
+        {
+            var ahrefs = new AhrefsService("ahrefs", new[] { "aba8a25e" }, "demo", MODE.DOMAIN);
+            ahrefs.Initialize(1, 0, 1, new ProxyProvider(new[] { "127.0.0.1:9" }));
+
+            Assert.False(ModuleRunner.Single<AhrefsData>(ahrefs, new[] { "aba8a25e" }, "http://example.com/").ISVALID);
         }
     }
 }
