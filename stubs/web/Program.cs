@@ -103,14 +103,16 @@ namespace WebStandIn
             // A request sent as to a proxy names the whole address
             if (target.StartsWith("http://") || target.StartsWith("https://"))
             {
-                int path_start = target.IndexOf('/', target.IndexOf("//") + 2);
-                host = path_start < 0 ? target.Substring(target.IndexOf("//") + 2) : target.Substring(target.IndexOf("//") + 2, path_start - target.IndexOf("//") - 2);
-                target = path_start < 0 ? "/" : target.Substring(path_start);
+                int host_start = target.IndexOf("//") + 2;
+                int path_start = target.IndexOf('/', host_start);
+                if (path_start < 0)
+                    path_start = target.Length;
+                host = target.Substring(host_start, path_start - host_start);
+                target = path_start < target.Length ? target.Substring(path_start) : "/";
             }
 
             var body = new byte[content_length];
-            for (int read = 0; read < content_length; )
-                read += Math.Max(1, stream.Read(body, read, content_length - read));
+            for (int read = 0, n; read < content_length && (n = stream.Read(body, read, content_length - read)) > 0; read += n) { }
 
             host = (host ?? "").Split(':')[0].ToLowerInvariant();
             string file = FindFile(host, target);
