@@ -3,6 +3,7 @@
 // language model (<code>.lm: an n-gram and its count a line, most frequent first) by the
 // out-of-place distance.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -17,6 +18,11 @@ namespace IvanAkcheurov.NTextCat.Lib.Legacy
         /// Languages whose distance is within this factor of the best one are returned as likely.
         /// </summary>
         private const double CandidateFactor = 1.05;
+
+        /// <summary>
+        /// Ranked models, read once per file and ranking length.
+        /// </summary>
+        private static readonly ConcurrentDictionary<string, Dictionary<string, int>> _models = new ConcurrentDictionary<string, Dictionary<string, int>>();
 
         /// <summary>
         /// Returns the likely languages with a score that is highest for the best one.
@@ -34,7 +40,7 @@ namespace IvanAkcheurov.NTextCat.Lib.Legacy
                 if (onlyLanguages != null && !onlyLanguages.Contains(language))
                     continue;
 
-                var model = RankNgrams(ReadModel(file), maxNgrams);
+                var model = _models.GetOrAdd(file + "|" + maxNgrams, _ => RankNgrams(ReadModel(file), maxNgrams));
                 double distance = profile.Sum(p =>
                 {
                     int rank;
