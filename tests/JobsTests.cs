@@ -116,6 +116,7 @@ namespace Checker.Tests
             Assert.True(result.ISVALID);
             Assert.Equal(1234, result.GlobalRank);
             Assert.Equal(567, result.LocalRank);
+            Assert.NotNull(result.Flag);
             Assert.Equal(8910, result.SitesLinking);
         }
 
