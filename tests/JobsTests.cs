@@ -204,7 +204,7 @@ namespace Checker.Tests
             var html = new Checker.Site.HtmlAnalysis.HtmlAnalysis("html", null, false, "*");
             html.Initialize(1, 0, 30000, 1);
 
-            var results = ModuleRunner.Run(html, parameters, "http://www.example.com/", "http://example.com/private/page.html").Cast<HtmlAnalysisData>().ToList();
+            var results = ModuleRunner.Run(html, parameters, "http://www.example.com/", "example.com/private/page.html").Cast<HtmlAnalysisData>().ToList();
             var page = results[0];
 
             Assert.True(page.ISVALID);
@@ -221,12 +221,15 @@ namespace Checker.Tests
             Assert.Equal(new[] { "History", "Use" }, page.H2_H6Headers.H3);
             Assert.Equal(3, page.H2_H6HeadersCount);
             Assert.Equal(3, page.OutgoingUrlsCount);
+            Assert.Equal(new[] { "http://www.example.com/about.html", "http://example.com/contact.html" }, page.InternalUrls);
+            Assert.Equal(new[] { "https://www.iana.org/domains/example" }, page.ExternalUrls);
             Assert.Equal(2, page.InternalUrlsCount);
             Assert.Equal(1, page.ExternalUrlsCount);
             Assert.Equal(34, page.WordsCount);
-            Assert.Equal(219, page.CharactersCount);
+            Assert.Equal(220, page.CharactersCount);
             Assert.Equal(186, page.CharactersNoSpacesCount);
             Assert.Equal("English", page.Language.Language);
+            Assert.Equal("en", page.Language.LangCode[0]);
             Assert.Equal(16, page.Favicon.Width);
             Assert.True(page.XRobotsTag);
             Assert.True(page.IsRobotsTxtExist);

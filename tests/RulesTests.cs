@@ -145,6 +145,15 @@ namespace Checker.Tests
         }
 
         [Fact]
+        public void CyrillicAddressGetsItsPunycodeForm()
+        {
+            var info = new UrlInfo("пример.рф");
+
+            Assert.Equal("http://xn--e1afmkfd.xn--p1ai", info.URLPuny);
+            Assert.Equal("xn--e1afmkfd.xn--p1ai", info.DomainPuny);
+        }
+
+        [Fact]
         public void AddressWithoutADotIsNotCorrect()
         {
             var info = new UrlInfo("localhost");

@@ -45,6 +45,7 @@ namespace Checker.Site.HtmlAnalysis
                 // Highest score first, so index 0 is the best guess.
                 string[] lang_code = arr_lang.OrderByDescending(x => x.Item2).Select(x => x.Item1).ToArray();
 
+                result.LangCode = lang_code;
                 result.Language = GetLanguage(lang_code);
             }
             catch { }

@@ -116,9 +116,9 @@ namespace Checker.Site.HtmlAnalysis
                     // contain one of these two keys.
                     if (url.Parameters.Contains("4ab9c8c4") || url.Parameters.Contains("959d3785"))
                     {
-                        // Uses the original URL, not the punycode one, so the robots cache is
-                        // keyed by its host.
-                        var robotsTxtDisallowed = _robots.IsAllowed(url.Url, this._user_agent);
+                        // Uses the punycode URL with its scheme, as the page request does, so the
+                        // robots cache is keyed by that host.
+                        var robotsTxtDisallowed = _robots.IsAllowed(url_info.URLPuny, this._user_agent);
 
                         if (robotsTxtDisallowed != null)
                         {

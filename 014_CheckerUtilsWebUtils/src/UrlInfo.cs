@@ -82,10 +82,11 @@ namespace Checker.Utils.WebUtils
 
             try
             {
-                // Looks for "XN--" only in the first four characters of the cleared link, so an
-                // encoded label later in the host is not seen; a cleared link shorter than four
-                // characters throws and the input is returned unchanged.
-                if (ClearLink.Clear(url).IndexOf(_srart_puny, 0, 4) == -1)
+                // Only an address whose cleared link already begins with "XN--" is returned as it
+                // is (the cleared link is lowercase, so an "xn--" host goes through the mapping,
+                // which keeps it); a cleared link shorter than four characters throws and the
+                // input is returned unchanged.
+                if (ClearLink.Clear(url).IndexOf(_srart_puny, 0, 4) != -1)
                 {
                     return result;
                 }

@@ -119,11 +119,23 @@ namespace Checker.Site.HtmlAnalysis.Parser
             string base_url = root.QuerySelector("base").IfNotNull(m => m.GetAttributeValue("href", null));
             var items = GetLinksCollection(links, base_url, result.URL).ToList();
 
-            // The outgoing count includes only links that resolved to valid HTTP URIs. Empty hrefs
-            // and hrefs that fail to parse are dropped in GetLinksCollection.
-            if (parameters.Contains("dae69a2e") || parameters.Contains("87b80e21")) result.OutgoingUrlsCount = items.Count();
-            if (parameters.Contains("25bf4fc2") || parameters.Contains("436862fa")) result.InternalUrlsCount = FilterLinks(items, false, domain).Count();
-            if (parameters.Contains("e6499748") || parameters.Contains("7489574e")) result.ExternalUrlsCount = FilterLinks(items, true, domain).Count();
+            // Each list holds every link once, and only links that resolved to valid HTTP URIs.
+            // Empty hrefs and hrefs that fail to parse are dropped in GetLinksCollection.
+            if (parameters.Contains("dae69a2e") || parameters.Contains("87b80e21"))
+            {
+                result.OutgoingUrls = items.Select(x => x.Key).Distinct().ToArray();
+                result.OutgoingUrlsCount = result.OutgoingUrls.Length;
+            }
+            if (parameters.Contains("25bf4fc2") || parameters.Contains("436862fa"))
+            {
+                result.InternalUrls = FilterLinks(items, false, domain).Distinct().ToArray();
+                result.InternalUrlsCount = result.InternalUrls.Length;
+            }
+            if (parameters.Contains("e6499748") || parameters.Contains("7489574e"))
+            {
+                result.ExternalUrls = FilterLinks(items, true, domain).Distinct().ToArray();
+                result.ExternalUrlsCount = result.ExternalUrls.Length;
+            }
         }
 
         private void ParseHeaders(HtmlAnalysisData result, HtmlNode root, string[] parameters)
@@ -236,9 +248,9 @@ namespace Checker.Site.HtmlAnalysis.Parser
                 }
                 Uri favicoUri;
                 if (!Uri.TryCreate(favico, UriKind.RelativeOrAbsolute, out favicoUri)) return null;
-                // Only the path of the icon URL is used, resolved against the page URL. The icon
-                // is therefore requested from the page's own host.
-                var request = HttpWebRequest.Create(Web.GetParsedUri(favicoUri.AbsolutePath, url.URL, null));
+                // Only the path of the icon URL is used, resolved against the punycode page URL the
+                // page was read from. The icon is therefore requested from the page's own host.
+                var request = HttpWebRequest.Create(Web.GetParsedUri(favicoUri.AbsolutePath, url.URLPuny, null));
                 using (var response = (HttpWebResponse)request.GetResponse())
                 using (var stream = response.GetResponseStream()) return GetBitmap(stream, favico.ToLower().EndsWith(".ico"));
             }
