@@ -36,11 +36,18 @@ namespace Checker.Tests
             var bing = new BingService("bing", new[] { "e7d5352a" });
             bing.Initialize(1, 0, 1);
 
-            var result = ModuleRunner.Single<BingData>(bing, new[] { "e7d5352a" }, Site);
+            var results = ModuleRunner.Run(bing, new[] { "e7d5352a" }, Site, "http://example.org/", "http://example.net/", "http://example.com/?a=1&b=2").Cast<BingData>().ToList();
 
-            Assert.True(result.ISVALID);
-            Assert.Equal(1230, result.Index);
-            Assert.True(result.InIndex);
+            Assert.True(results[0].ISVALID);
+            Assert.Equal(1230, results[0].Index);
+            Assert.True(results[0].InIndex);
+            // A challenge page without the results block is no count; the no-results page is 0
+            Assert.False(results[1].ISVALID);
+            Assert.Null(results[1].Index);
+            Assert.True(results[2].ISVALID);
+            Assert.Equal(0, results[2].Index);
+            Assert.False(results[2].InIndex);
+            Assert.Equal(3, results[3].Index);
         }
 
         [Fact]
@@ -53,6 +60,14 @@ namespace Checker.Tests
 
             Assert.Equal(56, result.LinksFromDomain);
             Assert.Null(result.Index);
+
+            var both = new BingService("bing", new[] { "e7d5352a", "d8edacb1" });
+            both.Initialize(1, 0, 1);
+            result = ModuleRunner.Single<BingData>(both, new[] { "e7d5352a", "d8edacb1" }, Site);
+
+            Assert.True(result.ISVALID);
+            Assert.Equal(1230, result.Index);
+            Assert.Equal(56, result.LinksFromDomain);
         }
 
         [Fact]
@@ -61,22 +76,25 @@ namespace Checker.Tests
             var serpstat = new SerpstatService("serpstat", new[] { "49b75f0a" }, "demo", Checker.Service.Serpstat.Constants.SemRushCountries["USA Google.com"]);
             serpstat.Initialize(1, 0, 1);
 
-            var result = ModuleRunner.Single<SerpstatData>(serpstat, new[] { "49b75f0a" }, Site);
+            var results = ModuleRunner.Run(serpstat, new[] { "49b75f0a" }, Site, "http://example.com/?a=1&b=2").Cast<SerpstatData>().ToList();
 
-            Assert.True(result.ISVALID);
-            Assert.Equal(1520, result.KeywordsCount);
-            Assert.Equal(48000L, result.TraffCount);
-            Assert.Equal(35, result.AdKeywordsCount);
+            Assert.True(results[0].ISVALID);
+            Assert.Equal(1520, results[0].KeywordsCount);
+            Assert.Equal(48000L, results[0].TraffCount);
+            Assert.Equal(35, results[0].AdKeywordsCount);
+            Assert.Equal(15, results[1].KeywordsCount);
         }
 
         [Fact]
         public void SerpstatReadsKeywordInfoForTheEngine()
         {
-            var serpstat = new SerpstatService("serpstat", new[] { "a49e7b32" }, "demo", "g_us");
+            var serpstat = new SerpstatService("serpstat", new[] { "49b75f0a", "a49e7b32" }, "demo", "g_us");
             serpstat.Initialize(1, 0, 1);
 
-            var result = ModuleRunner.Single<SerpstatData>(serpstat, new[] { "a49e7b32" }, Site);
+            var result = ModuleRunner.Single<SerpstatData>(serpstat, new[] { "49b75f0a", "a49e7b32" }, Site);
 
+            Assert.True(result.ISVALID);
+            Assert.Equal(1520, result.KeywordsCount);
             Assert.Equal(77, result.SuggestionsCount);
         }
 
@@ -126,12 +144,18 @@ namespace Checker.Tests
             var dmoz = new DmozService("dmoz");
             dmoz.Initialize(1, 0, 1);
 
-            var result = ModuleRunner.Single<DmozData>(dmoz, new string[0], Site);
+            var results = ModuleRunner.Run(dmoz, new string[0], Site, "http://example.org/", "http://example.com/?a=1&b=2").Cast<DmozData>().ToList();
 
-            Assert.True(result.ISVALID);
-            Assert.Equal(2, result.CountCategories);
-            Assert.Equal(25, result.CountSites);
-            Assert.True(result.InCatalog);
+            Assert.True(results[0].ISVALID);
+            Assert.Equal(2, results[0].CountCategories);
+            Assert.Equal(25, results[0].CountSites);
+            Assert.True(results[0].InCatalog);
+            // A page without the sites heading still gets its counts and catalog status
+            Assert.True(results[1].ISVALID);
+            Assert.Equal(1, results[1].CountCategories);
+            Assert.Equal(0, results[1].CountSites);
+            Assert.False(results[1].InCatalog);
+            Assert.Equal(1, results[2].CountSites);
         }
 
         [Fact]
@@ -193,6 +217,19 @@ namespace Checker.Tests
 
             Assert.True(result.ISVALID);
             Assert.Equal(expected, typeof(SocialData).GetProperty(field).GetValue(result));
+        }
+
+        [Fact]
+        public void SocialReadsEveryCounterAskedForAnAddressWithAQuery()
+        {
+            var parameters = new[] { "f708a80c", "39baed58", "609f8ab4", "f961e650", "60c02914" };
+            var social = new SocialServices("social", parameters);
+            social.Initialize(1, 0, 1);
+
+            var result = ModuleRunner.Single<SocialData>(social, parameters, "http://example.com/?a=1&b=2");
+
+            Assert.True(result.ISVALID);
+            Assert.Equal(new int?[] { 6, 7, 8, 4, 3 }, new[] { result.FBShareCount, result.PlusoneGoogleLike, result.Tweets, result.LinkedInLikeCount, result.PinterestLikeCount });
         }
 
         [Fact]

@@ -93,7 +93,7 @@ namespace Checker.SE.Bing
 				if ((url.Parameters.Contains("e7d5352a") && _parameters.Contains("e7d5352a")) ||
 					(url.Parameters.Contains("cd1cdd17") && _parameters.Contains("cd1cdd17")))
 				{
-					count_value = GetBingIndex(string.Format(_bing_index_query, ClearLink.Clear(url.Url)), proxy);
+					count_value = GetBingIndex(string.Format(_bing_index_query, Uri.EscapeDataString(ClearLink.Clear(url.Url))), proxy);
 					if (count_value != null)
 					{
 						result.Index = count_value;
@@ -102,16 +102,20 @@ namespace Checker.SE.Bing
 						result.InIndex = count_value > 0;
 						result.ISVALID = true;
 					}
+					else
+						return new BingData();
 				}
 				//linkfromdomain - количество ссылок, ведущих на страницы с анкором
-				else if (url.Parameters.Contains("d8edacb1") && _parameters.Contains("d8edacb1"))
+				if (url.Parameters.Contains("d8edacb1") && _parameters.Contains("d8edacb1"))
 				{
-					count_value = GetBingIndex(string.Format(_bing_linkfromdomain_query, ClearLink.Clear(url.Url)), proxy);
+					count_value = GetBingIndex(string.Format(_bing_linkfromdomain_query, Uri.EscapeDataString(ClearLink.Clear(url.Url))), proxy);
 					if (count_value != null)
 					{
 						result.LinksFromDomain = count_value;
 						result.ISVALID = true;
 					}
+					else
+						return new BingData();
 				}
 			}
 			catch { }
@@ -130,20 +134,20 @@ namespace Checker.SE.Bing
 			if (resp != null && !String.IsNullOrEmpty(resp.Content))
 			{
 				result = _parser.GetBingIndexData(resp.Content);
-				// An OK page the parser could not read as a result block is taken to mean no
-				// results, giving 0.
+				// An OK page without a result block gives 0 only when it is the no-results page;
+				// a captcha or block page stays null.
 				if (result == null)
 				{
 					if (resp.StatusCode != null)
 					{
-						if (resp.StatusCode == HttpStatusCode.OK)
+						if (resp.StatusCode == HttpStatusCode.OK && _parser.IsNoResultsPage(resp.Content))
 							result = 0;
 					}
 				}
 			}
 
-			// Null means the request failed or gave an unreadable non-OK answer, so it counts as
-			// an invalid attempt.
+			// Null means the request failed or gave an answer with no count, so it counts as an
+			// invalid attempt.
 			return result;
 		}
 		#endregion

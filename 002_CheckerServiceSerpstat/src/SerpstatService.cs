@@ -85,14 +85,14 @@ namespace Checker.Service.Serpstat
                     result.TraffCount = domain_info.Result.TraffCount;
                     result.ISVALID = true;
                 }
-                else if (url.Parameters.Contains("a49e7b32") && _parameters.Contains("a49e7b32"))
+                if (url.Parameters.Contains("a49e7b32") && _parameters.Contains("a49e7b32"))
                 {
                     var keyword_info = GetKeywordInfoData(url, proxy);
                     result.SuggestionsCount = keyword_info.Result.SuggestionsCount;
                     result.ISVALID = true;
                 }
             }
-            catch { }
+            catch { result.ISVALID = false; }
 
             return result;
         }
@@ -101,9 +101,9 @@ namespace Checker.Service.Serpstat
         {
             using (var client = new WebDownload(_timeout, proxy))
             {
-                // The engine code is appended after the cleaned url, giving
+                // The engine code is appended after the cleaned and URL-encoded url, giving
                 // "query=site.com&se=g_us" once formatted into _query.
-                string test = ClearLink.Clear(url.Url) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
+                string test = Uri.EscapeDataString(ClearLink.Clear(url.Url)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
                 var response = client.DownloadString(String.Format(_query, "domain_info", test, _api_key));
                 return JsonConvert.DeserializeObject<SerpstatDomainInfoData>(response);
             }
@@ -118,8 +118,8 @@ namespace Checker.Service.Serpstat
                 // counts as failed.
                 int dot_ind = test.LastIndexOf('.');
                 // Drops the last dot and what follows, so "word.com" is sent as the keyword
-                // "word".
-                test = test.Substring(0, dot_ind) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
+                // "word", URL-encoded.
+                test = Uri.EscapeDataString(test.Substring(0, dot_ind)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
                 var response = client.DownloadString(String.Format(_query, "keyword_info", test, _api_key));
                 return JsonConvert.DeserializeObject<SerpstatKeywordInfoData>(response);
             }

@@ -15,10 +15,10 @@ namespace Checker.Services.Ahrefs
     public class AhrefsServiceAPI : IAhrefsService
     {
         /// <summary>
-        /// Static, so every instance shares the timeout last passed to a constructor. Requests
-        /// below use their own fixed 30 s timeout.
+        /// Static, so every instance shares the timeout last passed to a constructor; 30 s until
+        /// one is.
         /// </summary>
-        static int _timeout;
+        static int _timeout = 30000;
 
         private readonly string[] _parameters;
         private readonly string _api_key = string.Empty;
@@ -142,7 +142,7 @@ namespace Checker.Services.Ahrefs
         }
 
         /// <summary>
-        /// Downloads and deserializes with a 30000 ms (30 s) timeout, through the proxy when one is
+        /// Downloads and deserializes with the shared timeout, through the proxy when one is
         /// given. Every exception is swallowed, and an empty body also yields null, so callers
         /// must check for null.
         /// </summary>
@@ -152,7 +152,7 @@ namespace Checker.Services.Ahrefs
             {
                 string result = string.Empty;
 
-                using (var webClient = new WebDownload(30000, proxy))
+                using (var webClient = new WebDownload(_timeout, proxy))
                     result = webClient.DownloadString(query);
 
                 if (!string.IsNullOrEmpty(result))

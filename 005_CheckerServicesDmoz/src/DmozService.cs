@@ -70,7 +70,7 @@ namespace Checker.Services.Dmoz
                 if (String.IsNullOrEmpty(link))
                     return null;
                 var _domain = ClearLink.Clear(link);
-                var _html = ExecuteWebClient(string.Format(_dmoz_query, _domain), proxy);
+                var _html = ExecuteWebClient(string.Format(_dmoz_query, Uri.EscapeDataString(_domain)), proxy);
 
                 return ParseDmozContent(_domain, _html, proxy);
             }
@@ -98,14 +98,14 @@ namespace Checker.Services.Dmoz
                 var countElements = doc.DocumentNode.SelectNodes("//h3");
                 if (countElements != null)
                 {
-                    // Uses the second and third h3 headings; fewer than three throw, and the catch
-                    // keeps whatever was set before.
-                    var hand01 = countElements[1];
+                    // Uses the second and third h3 headings; a missing one leaves its count as it
+                    // is.
+                    var hand01 = countElements.ElementAtOrDefault(1);
 
                     if (hand01 != null)
                         result.CountCategories = Int32.Parse(hand01.InnerText.Substring(hand01.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
 
-                    var handB02 = countElements[2];
+                    var handB02 = countElements.ElementAtOrDefault(2);
                     if (handB02 != null)
                         result.CountSites = Int32.Parse(handB02.InnerText.Substring(handB02.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
                 }
@@ -114,7 +114,7 @@ namespace Checker.Services.Dmoz
                 if (result.CountSites.HasValue)
                     result.InCatalog = CheckSiteInCatalog(proxy, domain, doc.DocumentNode, 0, result.CountSites.Value);
             }
-            catch { }
+            catch { result.ISVALID = false; }
 
             return result;
         }
@@ -136,7 +136,7 @@ namespace Checker.Services.Dmoz
             if (index < countSites)
             {
                 index += 20;
-                var newHtml = base.ExecuteWebClient(string.Format(_dmoz_next_query, domain, index), proxy);
+                var newHtml = base.ExecuteWebClient(string.Format(_dmoz_next_query, Uri.EscapeDataString(domain), index), proxy);
                 HtmlDocument doc = new HtmlDocument();
                 doc.LoadHtml(newHtml);
                 return CheckSiteInCatalog(proxy,domain, doc.DocumentNode, index, countSites);

@@ -94,20 +94,21 @@ namespace Checker.Services.Majestic
                     // 100 and 50.
                     int max_urls_in_one_iteration = 100;
                     List<UrlAnalysis> data = new List<UrlAnalysis>();
-                    while (_queue.Count > 0 && data.Count < max_urls_in_one_iteration)
-                    {
-                        UrlAnalysis url = _queue.Dequeue() as UrlAnalysis;
-                        data.Add(url);
+                    lock (_queue.SyncRoot)
+                        while (_queue.Count > 0 && data.Count < max_urls_in_one_iteration)
+                        {
+                            UrlAnalysis url = _queue.Dequeue() as UrlAnalysis;
+                            data.Add(url);
 
-                        OnStartWorking(url, _service_key);
-                    }
+                            OnStartWorking(url, _service_key);
+                        }
 
                     if (data.Count > 0)
                         this.GetAnalysisData(data.ToArray());
                 }
             }
             catch (Exception) { "".ToString(); }
-            finally { _finished_thread_count += 1; }
+            finally { Interlocked.Increment(ref _finished_thread_count); }
         }
 
         /// <summary>
@@ -116,7 +117,7 @@ namespace Checker.Services.Majestic
         /// </summary>
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            IResult result = null;
+            IResult result = new MajesticData();
             int i = _attempts_count;
             if (_majestic != null)
             {

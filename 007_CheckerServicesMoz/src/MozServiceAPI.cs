@@ -11,11 +11,10 @@ namespace Checker.Services.Moz
     public class MozServiceAPI
     {
         /// <summary>
-        /// These are static, so every instance shares them, and each new instance replaces the
-        /// credentials for all the others.
+        /// Each instance signs its requests with its own credentials.
         /// </summary>
-        private static string _access_id = string.Empty;
-        private static string _secret_key = string.Empty;
+        private readonly string _access_id = string.Empty;
+        private readonly string _secret_key = string.Empty;
         private readonly int _timeout;
 
         /// <summary>

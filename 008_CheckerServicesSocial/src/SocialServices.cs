@@ -115,8 +115,8 @@ namespace Checker.Services.Social
         }
 
         /// <summary>
-        /// Queries one network per call: the first matching branch wins, so a page asking for
-        /// several networks gets only the first one in this order.
+        /// Queries each network the page asks for; one that does not answer makes the attempt
+        /// invalid.
         /// </summary>
         private SocialData GetSocialData(UrlAnalysis url, WebProxy proxy)
         {
@@ -146,9 +146,11 @@ namespace Checker.Services.Social
                         // ISVALID marks that the network answered; counts left unset stay null.
                         result.ISVALID = true;
                     }
+                    else
+                        return new SocialData();
 
                 }
-                else if (url.Parameters.Contains("39baed58") && _parameters.Contains("39baed58"))
+                if (url.Parameters.Contains("39baed58") && _parameters.Contains("39baed58"))
                 {
                     PlusoneGoogleData service_result = _plusone_google.GetServiceData(url.Url, proxy);
 
@@ -158,8 +160,10 @@ namespace Checker.Services.Social
 
                         result.ISVALID = true;
                     }
+                    else
+                        return new SocialData();
                 }
-                else if (url.Parameters.Contains("609f8ab4") && _parameters.Contains("609f8ab4"))
+                if (url.Parameters.Contains("609f8ab4") && _parameters.Contains("609f8ab4"))
                 {
                     TwitterData service_result = _twitter.GetServiceData(url.Url, proxy);
 
@@ -169,8 +173,10 @@ namespace Checker.Services.Social
 
                         result.ISVALID = true;
                     }
+                    else
+                        return new SocialData();
                 }
-                else if (url.Parameters.Contains("f961e650") && _parameters.Contains("f961e650"))
+                if (url.Parameters.Contains("f961e650") && _parameters.Contains("f961e650"))
                 {
                     LinkedInData service_result = _linkedIn.GetServiceData(url.Url, proxy);
 
@@ -180,8 +186,10 @@ namespace Checker.Services.Social
 
                         result.ISVALID = true;
                     }
+                    else
+                        return new SocialData();
                 }
-                else if (url.Parameters.Contains("60c02914") && _parameters.Contains("60c02914"))
+                if (url.Parameters.Contains("60c02914") && _parameters.Contains("60c02914"))
                 {
                     PinterestData service_result = _pinterest.GetServiceData(url.Url, proxy);
 
@@ -191,6 +199,8 @@ namespace Checker.Services.Social
 
                         result.ISVALID = true;
                     }
+                    else
+                        return new SocialData();
                 }
             }
             catch { }

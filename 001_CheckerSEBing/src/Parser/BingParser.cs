@@ -31,6 +31,17 @@ namespace Checker.SE.Bing.Parser
 		}
 
 		/// <summary>
+		/// IsNoResultsPage - страница поиска, на которой нет результатов
+		/// </summary>
+		internal bool IsNoResultsPage(string html)
+		{
+			var doc = new HtmlDocument();
+			doc.LoadHtml(html);
+
+			return doc.DocumentNode.SelectSingleNode("//li[@class='b_no']") != null;
+		}
+
+		/// <summary>
 		/// ParseTotalCount - получить количество найденных страниц
 		/// </summary>
 		private int? ParseTotalCount(HtmlDocument doc)

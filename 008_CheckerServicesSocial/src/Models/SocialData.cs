@@ -4,7 +4,7 @@ namespace Checker.Services.Social.Models
 {
     /// <summary>
     /// One page's result. ID, KEY and PARAMETERS identify the page and request; only the counts of
-    /// the queried network are set.
+    /// the queried networks are set.
     /// </summary>
     public class SocialData : IResult
     {
@@ -15,7 +15,7 @@ namespace Checker.Services.Social.Models
         public string[] PARAMETERS { get; set; }
 
         /// <summary>
-        /// True when the network answered, even if the count itself could not be read.
+        /// True when each queried network answered, even if the count itself could not be read.
         /// </summary>
         public bool ISVALID { get; set; }
 

@@ -27,9 +27,9 @@ namespace Checker.Services.Social.Modules
                 using (WebDownload data_download = new WebDownload(_timeout))
                 {
                     data_download.Proxy = proxy;
-                    // The page address is cleaned by ClearLink and lowercased before being put in
-                    // the query string, without URL-encoding.
-                    string result = data_download.DownloadString(string.Format(_query, ClearLink.Clear(url, ClearLinkType.NoFull).ToLower()));
+                    // The page address is cleaned by ClearLink, lowercased and URL-encoded before
+                    // being put in the query string.
+                    string result = data_download.DownloadString(string.Format(_query, Uri.EscapeDataString(ClearLink.Clear(url, ClearLinkType.NoFull).ToLower())));
 
                     return ParseFacebookXml(result);
                 }

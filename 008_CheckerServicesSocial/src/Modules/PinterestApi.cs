@@ -1,5 +1,6 @@
 using Checker.Services.Social.Models;
 using Checker.Utils.WebUtils;
+using System;
 using System.Net;
 using System.Text.RegularExpressions;
 
@@ -28,7 +29,7 @@ namespace Checker.Services.Social.Modules
                 using (WebDownload data_download = new WebDownload(_timeout))
                 {
                     data_download.Proxy = proxy;
-                    string result = data_download.DownloadString(string.Format(_query, url));
+                    string result = data_download.DownloadString(string.Format(_query, Uri.EscapeDataString(url)));
 
                     // Takes the text between count": and the next closing brace.
                     Match parse_result = Regex.Match(result, "count\\\":(.*?)}");

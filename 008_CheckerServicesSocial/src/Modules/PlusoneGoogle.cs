@@ -32,7 +32,7 @@ namespace Checker.Services.Social.Modules
                 using (WebDownload data_download = new WebDownload(_timeout))
                 {
                     data_download.Proxy = proxy;
-                    string result = data_download.DownloadString(string.Format(_query, url));
+                    string result = data_download.DownloadString(string.Format(_query, Uri.EscapeDataString(url)));
 
                     return ParsePlusoneGoogleButton(result);
                 }

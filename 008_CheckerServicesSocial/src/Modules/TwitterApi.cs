@@ -1,5 +1,6 @@
 using Checker.Services.Social.Models;
 using Checker.Utils.WebUtils;
+using System;
 using Newtonsoft.Json;
 using System.Net;
 
@@ -25,7 +26,7 @@ namespace Checker.Services.Social.Modules
                 using (WebDownload data_download = new WebDownload(_timeout))
                 {
                     data_download.Proxy = proxy;
-                    string result = data_download.DownloadString(string.Format(_query, url));
+                    string result = data_download.DownloadString(string.Format(_query, Uri.EscapeDataString(url)));
 
                     // Json.NET maps the response onto TwitterData; a missing count field leaves
                     // Count null.
