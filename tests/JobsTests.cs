@@ -272,6 +272,8 @@ namespace Checker.Tests
             Assert.True(page.IsRobotsTxtExist);
             Assert.True(page.IsAllowedRobots);
             Assert.False(results[1].IsAllowedRobots);
+            // Its headers come in lower case
+            Assert.True(results[1].XRobotsTag);
         }
 
         [Fact]

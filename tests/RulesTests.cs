@@ -47,6 +47,17 @@ namespace Checker.Tests
         }
     }
 
+    public class WebTests
+    {
+        [Fact]
+        public void WithSubdomainsOnlyTheDomainAndItsSubdomainsAreInternal()
+        {
+            Assert.True(Web.UrlIsInternal("www.example.com", "http://blog.example.com/", true));
+            Assert.True(Web.UrlIsInternal("www.example.com", "http://example.com/", true));
+            Assert.False(Web.UrlIsInternal("www.example.com", "http://example.com.other.org/", true));
+        }
+    }
+
     public class RootDomainHelperTests
     {
         [Fact]
@@ -86,6 +97,13 @@ namespace Checker.Tests
         public void AllowWinsATie()
         {
             Assert.True(_robots.IsPathAllowed("*", "/tie"));
+        }
+
+        [Fact]
+        public void EmptyPathIsTheRoot()
+        {
+            Assert.True(new Robots("User-agent: *\nDisallow: /private/\n").IsPathAllowed("*", ""));
+            Assert.False(_robots.IsPathAllowed("Googlebot", ""));
         }
 
         [Fact]

@@ -11,10 +11,10 @@ namespace Checker.Site.HtmlAnalysis
         /// <summary>
         /// Favicon
         /// </summary>
-        FAVICON = 0x0,
+        FAVICON = 0x1,
         /// <summary>
         /// Язык
         /// </summary>
-        LANGUAGE = 0x1
+        LANGUAGE = 0x2
     }
 }

@@ -80,9 +80,9 @@ namespace Checker.Site.Server
 
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            ServerData data = null;
+            ServerData data = new ServerData(false);
             // Runs at most _attempts_count tries; if that count is zero or negative the loop never
-            // runs and data stays null for the lines below.
+            // runs and the empty result is reported.
             for (int i = _attempts_count; i > 0; i--)
             {
                 data = GetServerData(url);
@@ -193,7 +193,7 @@ namespace Checker.Site.Server
 
                 // An identical IP joins the group's result without being added to its member list;
                 // a same-subnet IP is both reported and added.
-                if (first_queue_data != null && queue_data.IP == first_queue_data.IP)
+                if (first_queue_data != null && queue_data.IP.Equals(first_queue_data.IP))
                 {
                     NewResult(new SubnetData(queue_data.IDDomain, _service_key, subnet_group.IDGroup));
 
@@ -220,7 +220,7 @@ namespace Checker.Site.Server
 
             foreach (var item in subnet_group_default.QueueDataGroup)
             {
-                if (item.IP == queue_data.IP)
+                if (item.IP.Equals(queue_data.IP))
                 {
                     // A match with an ungrouped address opens a new group numbered by the
                     // incremented counter, and both sites are reported with that group number.
@@ -228,9 +228,8 @@ namespace Checker.Site.Server
                     NewResult(new SubnetData(queue_data.IDDomain, _service_key, _index_group));
                     NewResult(new SubnetData(item.IDDomain, _service_key, _index_group));
 
-                    // Removes the incoming entry from the pool; the matched pool entry itself
-                    // stays in group 0.
-                    subnet_group_default.QueueDataGroup.Remove(queue_data);
+                    // The matched pool entry leaves group 0.
+                    subnet_group_default.QueueDataGroup.Remove(item);
                     return true;
                 }
                 else if (ComparerPartIP(item.IP, queue_data.IP))
@@ -239,7 +238,7 @@ namespace Checker.Site.Server
                     NewResult(new SubnetData(item.IDDomain, _service_key, _index_group));
                     NewResult(new SubnetData(queue_data.IDDomain, _service_key, _index_group));
 
-                    subnet_group_default.QueueDataGroup.Remove(queue_data);
+                    subnet_group_default.QueueDataGroup.Remove(item);
                     return true;
                 }
             }

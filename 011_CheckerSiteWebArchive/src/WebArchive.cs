@@ -145,8 +145,8 @@ namespace Checker.Site.WebArchive
             lock (_object_lock)
             {
                 // The protocol and www are stripped before the query. SetLastUrlInWebArchive sends
-                // the link exactly as given.
-                html = ExecuteWebClient(string.Format(_query_age, ClearLink.Clear(link, ClearLinkType.clear_protocol_www)), _proxy_provider != null ? _proxy_provider.GetWebProxy(_service_key) : null);
+                // the link as given; both are URL-encoded.
+                html = ExecuteWebClient(string.Format(_query_age, Uri.EscapeDataString(ClearLink.Clear(link, ClearLinkType.clear_protocol_www))), _proxy_provider != null ? _proxy_provider.GetWebProxy(_service_key) : null);
             }
 
             if (!string.IsNullOrWhiteSpace(html))
@@ -186,13 +186,14 @@ namespace Checker.Site.WebArchive
 
             lock (_object_lock)
             {
-                html = ExecuteWebClient(string.Format(_query_last_url, link), _proxy_provider != null ? _proxy_provider.GetWebProxy(_service_key) : null);
+                html = ExecuteWebClient(string.Format(_query_last_url, Uri.EscapeDataString(link)), _proxy_provider != null ? _proxy_provider.GetWebProxy(_service_key) : null);
             }
 
             if (!string.IsNullOrWhiteSpace(html) && !string.IsNullOrWhiteSpace(html))
             {
-                // The lazy match takes the first quoted url value that is followed by a comma.
-                var result = Regex.Match(html, "url\":\"(.*?)\",");
+                // The lazy match takes the first quoted url value after "closest" that is followed
+                // by a comma, so the queried address before it is skipped.
+                var result = Regex.Match(html, "closest.*?url\":\"(.*?)\",");
                 if (result != null && result.Groups.Count > 1)
                 {
                     data.CopyPage = result.Groups[1].Value;

@@ -51,7 +51,7 @@ namespace Checker.Site.Whois
                 }
 
                 //если нету данных или информациья в запрошееном свойстве ошибочна, то берем их их whois.net
-                if (!data.ISVALID || _flag_stop)
+                if (!data.ISVALID && !_flag_stop)
                     TryParseWhoisClient(data, url.Url);
             }
 
@@ -159,7 +159,7 @@ namespace Checker.Site.Whois
 
             //find top level domain (assume string is a valid domain name
             int index = domain.LastIndexOf(".");
-            if ((index < 0) || (index == domain.Length)) 
+            if ((index < 0) || (index == domain.Length - 1)) 
                 return null;
 
             //resulting string buffer

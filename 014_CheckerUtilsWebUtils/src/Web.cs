@@ -91,9 +91,10 @@ namespace Checker.Utils.WebUtils
                         if (redirects.Count >= _redirects_limit)
                             return new ResponsInfo(redirects, WebExceptionStatus.UnknownError, "XXX - Redirects Limit");
 
-                        // The next hop keeps the proxy, timeout and cookie container. The same
-                        // list is passed on, so the whole chain ends up in the final result.
-                        return GetHttpResponse(CreateRequest(location, request.Proxy, request.Timeout, request.CookieContainer), redirects);
+                        // The next hop keeps the proxy, timeout, cookie container and user agent.
+                        // The same list is passed on, so the whole chain ends up in the final
+                        // result.
+                        return GetHttpResponse(CreateRequest(location, request.Proxy, request.Timeout, request.CookieContainer, null, request.UserAgent), redirects);
                     }
 
                     // Only HTML that is not an attachment is read. For anything else the bytes
@@ -104,9 +105,9 @@ namespace Checker.Utils.WebUtils
                     return new ResponsInfo(
                         response.StatusCode,
                         GetContent(response, bytes),
-                        response.Headers.AllKeys.Contains(_link_head) ? response.Headers[_link_head] : null,
-                        response.Headers.AllKeys.Contains(_content_type) ? response.Headers[_content_type] : null,
-                        response.Headers.AllKeys.Contains(_x_robots_tag) ? response.Headers[_x_robots_tag] : null,
+                        response.Headers.AllKeys.Contains(_link_head, StringComparer.OrdinalIgnoreCase) ? response.Headers[_link_head] : null,
+                        response.Headers.AllKeys.Contains(_content_type, StringComparer.OrdinalIgnoreCase) ? response.Headers[_content_type] : null,
+                        response.Headers.AllKeys.Contains(_x_robots_tag, StringComparer.OrdinalIgnoreCase) ? response.Headers[_x_robots_tag] : null,
                         bytes != null ? bytes.Length : 0,
                         redirects);
                 }
@@ -114,11 +115,12 @@ namespace Checker.Utils.WebUtils
             catch (WebException ex)
             {
                 // Error statuses such as 404 arrive as a WebException that carries the response.
-                // Failures with no response, such as DNS errors or timeouts, only have a status.
+                // Failures with no response, such as DNS errors or timeouts, only have a status and
+                // the redirects already followed.
                 var response = ex.Response as HttpWebResponse;
 
                 if (response == null)
-                    return new ResponsInfo(ex.Status);
+                    return new ResponsInfo(redirects, ex.Status, ex.Message);
 
                 using (response)
                 {
@@ -128,9 +130,9 @@ namespace Checker.Utils.WebUtils
                     return new ResponsInfo(
                         response.StatusCode,
                         GetContent(response, bytes),
-                        response.Headers.AllKeys.Contains(_link_head) ? response.Headers[_link_head] : null,
-                        response.Headers.AllKeys.Contains(_content_type) ? response.Headers[_content_type] : null,
-                        response.Headers.AllKeys.Contains(_x_robots_tag) ? response.Headers[_x_robots_tag] : null,
+                        response.Headers.AllKeys.Contains(_link_head, StringComparer.OrdinalIgnoreCase) ? response.Headers[_link_head] : null,
+                        response.Headers.AllKeys.Contains(_content_type, StringComparer.OrdinalIgnoreCase) ? response.Headers[_content_type] : null,
+                        response.Headers.AllKeys.Contains(_x_robots_tag, StringComparer.OrdinalIgnoreCase) ? response.Headers[_x_robots_tag] : null,
                         bytes != null ? bytes.Length : 0,
                         redirects, ex.Status);
                 }
@@ -334,13 +336,14 @@ namespace Checker.Utils.WebUtils
             if (!allowSubdomains)
                 return string.Compare(urlHost, curHost, StringComparison.InvariantCultureIgnoreCase) == 0;
 
-            // A host that begins with the domain is accepted at once. Otherwise the domain must
-            // follow a dot: "blog.example.com" matches, but "myexample.com" does not.
+            // A host equal to the domain is accepted at once. Otherwise the domain must end the
+            // host after a dot: "blog.example.com" matches, but "myexample.com" and
+            // "example.com.other.org" do not.
             int idx = urlHost.IndexOf(curHost, StringComparison.InvariantCultureIgnoreCase);
 
             if (idx != -1)
             {
-                if (idx == 0)
+                if (idx == 0 && urlHost.Length == curHost.Length)
                     return true;
             }
             else

@@ -10,8 +10,8 @@ namespace NSRobotsTxt.Models
 
         public override bool IsMatch(string path)
         {
-            // Empty path matches every rule; ordinal comparison stays case-sensitive.
-            return path.Length == 0 || path.StartsWith(Rule, StringComparison.Ordinal);
+            // Empty path is the root "/"; ordinal comparison stays case-sensitive.
+            return (path.Length == 0 ? "/" : path).StartsWith(Rule, StringComparison.Ordinal);
         }
     }
 }

@@ -41,9 +41,8 @@ namespace Checker.Site.HtmlAnalysis.Models
             {
                 return 1;
             }
-            // A null own code list sorts first, but an empty own array reaches the index below and
-            // throws.
-            if (this.LangCode == null)
+            // A null or empty own code list sorts first.
+            if (this.LangCode == null || this.LangCode.Length == 0)
             {
                 return -1;
             }

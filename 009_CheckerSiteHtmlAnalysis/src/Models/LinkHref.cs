@@ -75,9 +75,9 @@ namespace Checker.Site.HtmlAnalysis.Models
         /// <returns></returns>
         public override int GetHashCode()
         {
-            // Only Href takes part in the hash, so links that differ only in anchor share a hash,
-            // which Equals then tells apart.
-            return this.Href.ToLower().GetHashCode();
+            // Only Href takes part in the hash, lowercased and trimmed as Equals compares it, so
+            // links that differ only in anchor share a hash, which Equals then tells apart.
+            return this.Href.ToLower().Trim().GetHashCode();
         }
     }
 }

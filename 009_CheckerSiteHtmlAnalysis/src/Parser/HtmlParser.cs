@@ -74,7 +74,7 @@ namespace Checker.Site.HtmlAnalysis.Parser
                     if (parameters.Contains("6b088217")) result.Language = GetLanguageDetect(root);
                     if (parameters.Contains("43abd375")) result.Favicon = GetFavicon(doc, url_info);
                 }
-                else if (!result.ContentType.Contains("text/"))
+                else if (!respons_info.ContentType.Contains("text/"))
                 {
                     result.SetDefaultValues();
                     result.ISVALID = true;
@@ -260,15 +260,17 @@ namespace Checker.Site.HtmlAnalysis.Parser
         private Bitmap GetBitmap(Stream str, bool ico)
         {
             // Cloning gives a bitmap that no longer depends on the response stream, which is
-            // disposed right after this returns.
-            if (!ico) return (new Bitmap(str)).Clone() as Bitmap;
+            // disposed right after this returns; the decoded original is released.
+            if (!ico) using (var bitmap = new Bitmap(str)) return bitmap.Clone() as Bitmap;
             using (var mStrim = new MemoryStream())
             {
                 // The response stream is copied into a seekable memory stream before the icon data
                 // is decoded.
                 str.CopyTo(mStrim);
                 mStrim.Seek(0, SeekOrigin.Begin);
-                return Icon.FromHandle((new Bitmap(mStrim)).GetHicon()).ToBitmap();
+                using (var bitmap = new Bitmap(mStrim))
+                using (var icon = Icon.FromHandle(bitmap.GetHicon()))
+                    return icon.ToBitmap();
             }
         }
         private LangInfo GetLanguageDetect(HtmlNode root)
@@ -333,7 +335,7 @@ namespace Checker.Site.HtmlAnalysis.Parser
         private string GetLinkCanonicalHeader(string link)
         {
             if (string.IsNullOrEmpty(link)) return link;
-            if (link.Contains(@"rel=""canonical""")) { int idx = link.IndexOf("<"); int idx2 = link.IndexOf(">"); return link.Substring(idx + 1, idx2 - idx - 1); }
+            if (link.Contains(@"rel=""canonical""")) { int idx = link.LastIndexOf("<", link.IndexOf(@"rel=""canonical""")); int idx2 = link.IndexOf(">", idx); return link.Substring(idx + 1, idx2 - idx - 1); }
             else return "";
         }
         private bool? CheckXRobotsTag(string x_robots_tag)
