@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading;
 using Checker.Models;
@@ -69,11 +70,24 @@ namespace Checker.Tests
         [Fact]
         public void FinishedIsRaisedWhenAWorkerThrows()
         {
-            // With no attempts the module's own code throws on the first address
+            // A result handler that throws ends the worker on the first address
+            var serpstat = new SerpstatService("serpstat", new[] { "49b75f0a" }, "demo", "g_us");
+            serpstat.Initialize(1, 0, 1);
+            serpstat.NewResult += result => { throw new InvalidOperationException(); };
+
+            Assert.Empty(ModuleRunner.Run(serpstat, new[] { "49b75f0a" }, "http://example.com/", "http://example.org/"));
+        }
+
+        [Fact]
+        public void NoAttemptsGiveEachAddressAnEmptyResult()
+        {
             var serpstat = new SerpstatService("serpstat", new[] { "49b75f0a" }, "demo", "g_us");
             serpstat.Initialize(1, 0, 0);
 
-            Assert.Empty(ModuleRunner.Run(serpstat, new[] { "49b75f0a" }, "http://example.com/", "http://example.org/"));
+            var results = ModuleRunner.Run(serpstat, new[] { "49b75f0a" }, "http://example.com/", "http://example.org/");
+
+            Assert.Equal(new[] { 0, 1 }, results.Select(r => r.ID));
+            Assert.All(results, r => Assert.False(r.ISVALID));
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace Checker.SE.Bing
 		/// </summary>
 		protected override void GetAnalysisData(UrlAnalysis url)
 		{
-			BingData result = null;
+			BingData result = new BingData();
 
 			//Get Bing data
 			for (int attempt = _attempts_count; attempt > 0; attempt--)

@@ -47,9 +47,9 @@ namespace Checker.Service.Serpstat
 
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            SerpstatData result = null;
+            SerpstatData result = new SerpstatData();
             // Retries until a valid result arrives or Stop is requested; when _attempts_count is
-            // zero or less, result stays null and the next line throws.
+            // zero or less, the empty result is reported.
             for (int i = _attempts_count; i > 0; i--)
             {
                 result = GetSerpstatData(url, GetWebProxy(_service_key));

@@ -48,11 +48,11 @@ namespace Checker.Services.Ahrefs
 
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            AhrefsData pr_da_urls = null;
+            AhrefsData pr_da_urls = new AhrefsData();
 
             // Runs at most _attempts_count times, stopping early on a valid result or a stop
-            // request. With a count of zero or less the loop never runs, pr_da_urls stays null and
-            // the next line throws.
+            // request. With a count of zero or less the loop never runs and the empty result is
+            // reported.
             for (int i = _attempts_count; i > 0; i--)
             {
                 pr_da_urls = _ahrefs.GetDataFromAhrefs(url, GetWebProxy(_service_key));

@@ -50,7 +50,7 @@ namespace Checker.Services.Moz
         #region support
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            MozData data = null;
+            MozData data = new MozData();
             int attempts_count = this._attempts_count;
             long bitflagSum = GetBitflagSum(url.Parameters);
             // Each outer attempt gets a fresh proxy. The loop stops early on a valid result or

@@ -87,10 +87,10 @@ namespace Checker.Services.Social
         /// </summary>
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            SocialData result = null;
+            SocialData result = new SocialData();
 
-            // With _attempts_count of zero or less the loop never runs, result stays null and the
-            // lines below throw.
+            // With _attempts_count of zero or less the loop never runs and the empty result is
+            // reported.
             for (int i = _attempts_count; i > 0; i--)
             {
                 // A proxy is fetched per attempt, so each retry may go out through a different

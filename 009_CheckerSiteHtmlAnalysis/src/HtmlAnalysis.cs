@@ -61,7 +61,7 @@ namespace Checker.Site.HtmlAnalysis
 
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            HtmlAnalysisData result = null;
+            HtmlAnalysisData result = new HtmlAnalysisData(url.Url);
 
             // Tries up to _attempts_count times, stopping on the first valid result or a stop
             // request.
@@ -73,7 +73,8 @@ namespace Checker.Site.HtmlAnalysis
                     break;
             }
 
-            // If _attempts_count is zero or less the loop never runs and result stays null here.
+            // If _attempts_count is zero or less the loop never runs and the empty result is
+            // reported.
             result.ID = url.ID;
             result.KEY = _service_key;
             result.PARAMETERS = url.Parameters;

@@ -59,7 +59,7 @@ namespace Checker.Site.WebArchive
         }
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            WebArchiveData result = null;
+            WebArchiveData result = new WebArchiveData();
             // Retries until a result is valid or a stop is requested. The last attempt's result is
             // reported even when it is invalid.
             for (var j = _attempts_count; j > 0; j--)
