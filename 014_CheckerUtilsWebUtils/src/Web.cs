@@ -105,9 +105,9 @@ namespace Checker.Utils.WebUtils
                     return new ResponsInfo(
                         response.StatusCode,
                         GetContent(response, bytes),
-                        response.Headers.AllKeys.Contains(_link_head, StringComparer.OrdinalIgnoreCase) ? response.Headers[_link_head] : null,
-                        response.Headers.AllKeys.Contains(_content_type, StringComparer.OrdinalIgnoreCase) ? response.Headers[_content_type] : null,
-                        response.Headers.AllKeys.Contains(_x_robots_tag, StringComparer.OrdinalIgnoreCase) ? response.Headers[_x_robots_tag] : null,
+                        response.Headers[_link_head],
+                        response.Headers[_content_type],
+                        response.Headers[_x_robots_tag],
                         bytes != null ? bytes.Length : 0,
                         redirects);
                 }
@@ -130,9 +130,9 @@ namespace Checker.Utils.WebUtils
                     return new ResponsInfo(
                         response.StatusCode,
                         GetContent(response, bytes),
-                        response.Headers.AllKeys.Contains(_link_head, StringComparer.OrdinalIgnoreCase) ? response.Headers[_link_head] : null,
-                        response.Headers.AllKeys.Contains(_content_type, StringComparer.OrdinalIgnoreCase) ? response.Headers[_content_type] : null,
-                        response.Headers.AllKeys.Contains(_x_robots_tag, StringComparer.OrdinalIgnoreCase) ? response.Headers[_x_robots_tag] : null,
+                        response.Headers[_link_head],
+                        response.Headers[_content_type],
+                        response.Headers[_x_robots_tag],
                         bytes != null ? bytes.Length : 0,
                         redirects, ex.Status);
                 }
