@@ -103,8 +103,8 @@ namespace Checker.Service.Serpstat
             {
                 // The engine code is appended after the cleaned and URL-encoded url, giving
                 // "query=site.com&se=g_us" once formatted into _query.
-                string test = Uri.EscapeDataString(ClearLink.Clear(url.Url)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
-                var response = client.DownloadString(String.Format(_query, "domain_info", test, _api_key));
+                string query = Uri.EscapeDataString(ClearLink.Clear(url.Url)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
+                var response = client.DownloadString(String.Format(_query, "domain_info", query, _api_key));
                 return JsonConvert.DeserializeObject<SerpstatDomainInfoData>(response);
             }
         }
@@ -113,14 +113,14 @@ namespace Checker.Service.Serpstat
         {
             using (var client = new WebDownload(_timeout, proxy))
             {
-                string test = ClearLink.Clear(url.Url);
+                string query = ClearLink.Clear(url.Url);
                 // No dot in the cleaned url gives -1, Substring then throws, and that attempt
                 // counts as failed.
-                int dot_ind = test.LastIndexOf('.');
+                int dot_ind = query.LastIndexOf('.');
                 // Drops the last dot and what follows, so "word.com" is sent as the keyword
                 // "word", URL-encoded.
-                test = Uri.EscapeDataString(test.Substring(0, dot_ind)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
-                var response = client.DownloadString(String.Format(_query, "keyword_info", test, _api_key));
+                query = Uri.EscapeDataString(query.Substring(0, dot_ind)) + (!String.IsNullOrEmpty(_se_key) ? "&se=" + _se_key : "");
+                var response = client.DownloadString(String.Format(_query, "keyword_info", query, _api_key));
                 return JsonConvert.DeserializeObject<SerpstatKeywordInfoData>(response);
             }
         }

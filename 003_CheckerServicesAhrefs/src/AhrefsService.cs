@@ -48,23 +48,23 @@ namespace Checker.Services.Ahrefs
 
         protected override void GetAnalysisData(UrlAnalysis url)
         {
-            AhrefsData pr_da_urls = new AhrefsData();
+            AhrefsData result = new AhrefsData();
 
             // Runs at most _attempts_count times, stopping early on a valid result or a stop
             // request. With a count of zero or less the loop never runs and the empty result is
             // reported.
             for (int i = _attempts_count; i > 0; i--)
             {
-                pr_da_urls = _ahrefs.GetDataFromAhrefs(url, GetWebProxy(_service_key));
-                if (pr_da_urls.ISVALID || _flag_stop) break;
+                result = _ahrefs.GetDataFromAhrefs(url, GetWebProxy(_service_key));
+                if (result.ISVALID || _flag_stop) break;
             }
 
-            pr_da_urls.ID = url.ID;
-            pr_da_urls.KEY = _service_key;
+            result.ID = url.ID;
+            result.KEY = _service_key;
             // Keeps only the configured parameters this URL asked for, in configured order.
-            pr_da_urls.PARAMETERS = _parameters.Where(x => url.Parameters.Contains(x)).ToArray();
+            result.PARAMETERS = _parameters.Where(x => url.Parameters.Contains(x)).ToArray();
             // Raised even when every attempt failed, so listeners get a result with ISVALID false.
-            NewResult(pr_da_urls);
+            NewResult(result);
         }
 
         string IAnalysis.ServiceKey => ServiceKey;

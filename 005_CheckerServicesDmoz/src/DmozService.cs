@@ -69,10 +69,10 @@ namespace Checker.Services.Dmoz
             {
                 if (String.IsNullOrEmpty(link))
                     return null;
-                var _domain = ClearLink.Clear(link);
-                var _html = ExecuteWebClient(string.Format(_dmoz_query, Uri.EscapeDataString(_domain)), proxy);
+                var domain = ClearLink.Clear(link);
+                var html = ExecuteWebClient(string.Format(_dmoz_query, Uri.EscapeDataString(domain)), proxy);
 
-                return ParseDmozContent(_domain, _html, proxy);
+                return ParseDmozContent(domain, html, proxy);
             }
             catch { }
             return null;
@@ -100,14 +100,14 @@ namespace Checker.Services.Dmoz
                 {
                     // Uses the second and third h3 headings; a missing one leaves its count as it
                     // is.
-                    var hand01 = countElements.ElementAtOrDefault(1);
+                    var categories_heading = countElements.ElementAtOrDefault(1);
 
-                    if (hand01 != null)
-                        result.CountCategories = Int32.Parse(hand01.InnerText.Substring(hand01.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
+                    if (categories_heading != null)
+                        result.CountCategories = Int32.Parse(categories_heading.InnerText.Substring(categories_heading.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
 
-                    var handB02 = countElements.ElementAtOrDefault(2);
-                    if (handB02 != null)
-                        result.CountSites = Int32.Parse(handB02.InnerText.Substring(handB02.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
+                    var sites_heading = countElements.ElementAtOrDefault(2);
+                    if (sites_heading != null)
+                        result.CountSites = Int32.Parse(sites_heading.InnerText.Substring(sites_heading.InnerText.IndexOf("of") + 2).Replace(")", "").Replace(".", "").Replace(",", "").Trim());
                 }
                 // Paging runs only when a site count exists, which needs the domain found in the
                 // page or a parsed heading.

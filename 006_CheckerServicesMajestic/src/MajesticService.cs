@@ -107,7 +107,7 @@ namespace Checker.Services.Majestic
                         this.GetAnalysisData(data.ToArray());
                 }
             }
-            catch (Exception) { "".ToString(); }
+            catch (Exception) { }
             finally { Interlocked.Increment(ref _finished_thread_count); }
         }
 
@@ -152,7 +152,7 @@ namespace Checker.Services.Majestic
             {
                 for (; i > 0; i--)
                 {
-                    result = _majestic.GetMajesticData(urls.ToArray(), _parameters);
+                    result = _majestic.GetMajesticData(urls, _parameters);
                     // With zero attempts the loop never runs and result stays null, so the batch
                     // falls through to empty results.
                     if (result != null || _flag_stop) break;

@@ -94,9 +94,8 @@ namespace Checker.Services.Moz
                             data = response;
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        ex.ToString();
                         // This pauses one second after a failure before the next try.
                         Thread.Sleep(1000);
                     }

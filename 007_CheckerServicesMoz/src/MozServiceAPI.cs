@@ -33,7 +33,7 @@ namespace Checker.Services.Moz
         public MozData GetUrlMetrics(string url, long bitflagSum, WebProxy proxy)
         {
             // The target URL goes in the request path, so it is URL-encoded first.
-            string urlEncode = HttpUtility.UrlEncode(url);
+            string encodedUrl = HttpUtility.UrlEncode(url);
             try
             {
                 using (WebDownload webDownload = new WebDownload(_timeout))
@@ -42,10 +42,10 @@ namespace Checker.Services.Moz
                     // The expiry is Unix seconds plus 300, so a request signed at 1000000000
                     // carries Expires=1000000300.
                     TimeSpan timeSpan = DateTime.UtcNow - new DateTime(1970, 1, 1);
-                    string text = ((int)timeSpan.TotalSeconds + 300).ToString();
+                    string expires = ((int)timeSpan.TotalSeconds + 300).ToString();
                     // The string that is signed is the access id, a newline and the same expiry
                     // text that is sent in the query.
-                    MozData data = JsonConvert.DeserializeObject<MozData>(webDownload.DownloadString(string.Format(_params_query, urlEncode, bitflagSum, _access_id, text, GenerateExpiresAndKeySignature(_access_id + "\n" + text))));
+                    MozData data = JsonConvert.DeserializeObject<MozData>(webDownload.DownloadString(string.Format(_params_query, encodedUrl, bitflagSum, _access_id, expires, GenerateExpiresAndKeySignature(_access_id + "\n" + expires))));
                     // ISVALID is set only after the download and deserialization both succeed.
                     data.ISVALID = true;
                     return data;
@@ -59,14 +59,13 @@ namespace Checker.Services.Moz
             return null;
         }
 
-        private string GenerateExpiresAndKeySignature(string signature)
+        private string GenerateExpiresAndKeySignature(string stringToSign)
         {
-            Encoding uTF = Encoding.UTF8;
-            using (HMACSHA1 hMACSHA = new HMACSHA1(uTF.GetBytes(_secret_key)))
+            using (HMACSHA1 hmac = new HMACSHA1(Encoding.UTF8.GetBytes(_secret_key)))
             {
                 // The Base64 text can contain '+', '/' and '=', so it is URL-encoded before it
                 // goes into the query string.
-                return HttpUtility.UrlEncode(Convert.ToBase64String(hMACSHA.ComputeHash(uTF.GetBytes(signature))));
+                return HttpUtility.UrlEncode(Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(stringToSign))));
             }
         }
     }

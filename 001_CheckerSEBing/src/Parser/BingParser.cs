@@ -47,18 +47,18 @@ namespace Checker.SE.Bing.Parser
 		private int? ParseTotalCount(HtmlDocument doc)
 		{
 			var span_total_results = doc.DocumentNode.SelectSingleNode("//div[@id='b_content']//span");
-			string withoutWhiteSpaces = string.Empty;
+			string digits = string.Empty;
 			if (span_total_results != null && !String.IsNullOrEmpty(span_total_results.InnerText))
 			{
 				// Strips every non-digit, so "1,234 results" becomes 1234.
-				withoutWhiteSpaces = Regex.Replace(span_total_results.InnerText, @"[^\d]", "");
+				digits = Regex.Replace(span_total_results.InnerText, @"[^\d]", "");
 			}
 			else
 				return null;
 
 			int count = 0;
 			// No digits or more than Int32 can hold give null, not a wrong count.
-			if (Int32.TryParse(withoutWhiteSpaces, out count))
+			if (Int32.TryParse(digits, out count))
 				return count;
 
 			return null;

@@ -62,7 +62,7 @@ namespace Checker.Services.Moz.Models
             set;
         }
 
-        #region ІResult
+        #region IResult
 
         public int ID { get; set; }
         public string KEY { get; set; }

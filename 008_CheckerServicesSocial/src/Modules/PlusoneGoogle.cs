@@ -49,42 +49,42 @@ namespace Checker.Services.Social.Modules
             // Captures the text of the aggregateCount div, which may carry a k, M or B suffix.
             Match match = Regex.Match(html, "<div id=\"aggregateCount\".*?>(.+?)<", RegexOptions.IgnoreCase);
 
-            string temp = string.Empty;
+            string count_text = string.Empty;
             // Multiplier for the suffix; 1.2k becomes 1.2 * 1000 = 1200.
-            int m_fixer = 1;
+            int multiplier = 1;
 
             if (match.Length > 0 && match.Groups.Count > 1 && !string.IsNullOrEmpty(match.Groups[1].Value))
             {
                 if (match.Groups[1].Value.Contains("k"))
                 {
-                    temp = match.Groups[1].Value.Replace("k", "");
-                    m_fixer = 1000;
+                    count_text = match.Groups[1].Value.Replace("k", "");
+                    multiplier = 1000;
                 }
                 else if (match.Groups[1].Value.Contains("M"))
                 {
-                    temp = match.Groups[1].Value.Replace("M", "");
-                    m_fixer = 1000000;
+                    count_text = match.Groups[1].Value.Replace("M", "");
+                    multiplier = 1000000;
                 }
                 else if (match.Groups[1].Value.Contains("B"))
                 {
-                    temp = match.Groups[1].Value.Replace("B", "");
+                    count_text = match.Groups[1].Value.Replace("B", "");
                     // Any B value of 2.2 or more, or M of 2148 or more, exceeds int.MaxValue and
                     // Convert.ToInt32 throws, so the call returns null.
-                    m_fixer = 1000000000;
+                    multiplier = 1000000000;
                 }
                 else
                 {
-                    temp = match.Groups[1].Value;
+                    count_text = match.Groups[1].Value;
                 }
             }
 
             double res;
 
-            // With no match temp is empty, parsing fails and Like stays null while the result
-            // still counts as valid.
-            if (double.TryParse(temp, NumberStyles.Any, cultureInfo, out res))
+            // With no match count_text is empty, parsing fails and Like stays null while the
+            // result still counts as valid.
+            if (double.TryParse(count_text, NumberStyles.Any, cultureInfo, out res))
             {
-                result.Like = Convert.ToInt32(res * m_fixer);
+                result.Like = Convert.ToInt32(res * multiplier);
             }
 
             return result;
