@@ -78,7 +78,7 @@ namespace Checker.Site.HtmlAnalysis
             {
                 // Model files are looked up relative to the working directory; any failure yields
                 // null and an empty result.
-                var answer = LanguageIdentifier.ClassifyText(text, Path.Combine("LanguageModels", "CatTxt"), 400, null);
+                var answer = LanguageIdentifier.ClassifyText(text, Path.Combine(Constants.PathLangModels, Constants.PathTXT), 400, null);
 
                 if (answer == null)
                     return null;

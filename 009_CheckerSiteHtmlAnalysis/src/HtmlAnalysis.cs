@@ -119,12 +119,12 @@ namespace Checker.Site.HtmlAnalysis
                     {
                         // Uses the punycode URL with its scheme, as the page request does, so the
                         // robots cache is keyed by that host.
-                        var robotsTxtDisallowed = _robots.IsAllowed(url_info.URLPuny, this._user_agent);
+                        var robots_info = _robots.IsAllowed(url_info.URLPuny, this._user_agent);
 
-                        if (robotsTxtDisallowed != null)
+                        if (robots_info != null)
                         {
-                            result.IsAllowedRobots = robotsTxtDisallowed.IsAllowedRobots;
-                            result.IsRobotsTxtExist = robotsTxtDisallowed.IsRobotsTxtExist;
+                            result.IsAllowedRobots = robots_info.IsAllowedRobots;
+                            result.IsRobotsTxtExist = robots_info.IsRobotsTxtExist;
                         }
                     }
                 }

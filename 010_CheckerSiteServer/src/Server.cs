@@ -124,12 +124,12 @@ namespace Checker.Site.Server
 
             try
             {
-                var ip_addreses = Dns.GetHostAddresses(url);
-                if (ip_addreses.Length > 0)
+                var ip_addresses = Dns.GetHostAddresses(url);
+                if (ip_addresses.Length > 0)
                 {
                     // Only the first address DNS returns is used, and it may be IPv6, which the
                     // subnet comparison never groups by octets.
-                    return ip_addreses[0];
+                    return ip_addresses[0];
                 }
                 return IPAddress.None;
             }
@@ -201,7 +201,7 @@ namespace Checker.Site.Server
                 }
                 // Compares against the group's first member only, so membership is decided by that
                 // address's /24.
-                if (ComparerPartIP(queue_data.IP, _subnet_groups[i].QueueDataGroup.FirstOrDefault().IP))
+                if (IsSameSubnet(queue_data.IP, _subnet_groups[i].QueueDataGroup.FirstOrDefault().IP))
                 {
                     NewResult(new SubnetData(queue_data.IDDomain, _service_key, subnet_group.IDGroup));
 
@@ -232,7 +232,7 @@ namespace Checker.Site.Server
                     subnet_group_default.QueueDataGroup.Remove(item);
                     return true;
                 }
-                else if (ComparerPartIP(item.IP, queue_data.IP))
+                else if (IsSameSubnet(item.IP, queue_data.IP))
                 {
                     _subnet_groups.Add(new NetInfo(++_index_group, queue_data));
                     NewResult(new SubnetData(item.IDDomain, _service_key, _index_group));
@@ -246,7 +246,7 @@ namespace Checker.Site.Server
             return false;
         }
 
-        private bool ComparerPartIP(IPAddress ip1, IPAddress ip2)
+        private bool IsSameSubnet(IPAddress ip1, IPAddress ip2)
         {
             byte[] addr_1 = ip1.GetAddressBytes();
             byte[] addr_2 = ip2.GetAddressBytes();

@@ -189,7 +189,7 @@ namespace Checker.Site.WebArchive
                 html = ExecuteWebClient(string.Format(_query_last_url, Uri.EscapeDataString(link)), _proxy_provider != null ? _proxy_provider.GetWebProxy(_service_key) : null);
             }
 
-            if (!string.IsNullOrWhiteSpace(html) && !string.IsNullOrWhiteSpace(html))
+            if (!string.IsNullOrWhiteSpace(html))
             {
                 // The lazy match takes the first quoted url value after "closest" that is followed
                 // by a comma, so the queried address before it is skipped.

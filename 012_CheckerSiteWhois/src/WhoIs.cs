@@ -61,7 +61,6 @@ namespace Checker.Site.Whois
             data.KEY = _service_key;
             data.PARAMETERS = url.Parameters;
             NewResult(data);
-            return;
         }
 
         private bool TryParseWhoisClient(WhoIsData data, string url)
@@ -93,7 +92,7 @@ namespace Checker.Site.Whois
                 //получение данных через WHOIS, необходима синхронизация
                 lock (_lock_obj)
                 {
-                    result =  GetWhoisDate(url);
+                    result =  GetWhoisRecord(url);
                 }
                 ParseWhoIsData(data, result);
 
@@ -147,7 +146,7 @@ namespace Checker.Site.Whois
         /// </summary>
         /// <param name="domain">Domain name to process.</param>
         /// <returns>Its record, an empty string or null.</returns>
-        private string GetWhoisDate(string domain)
+        private string GetWhoisRecord(string domain)
         {
             if (string.IsNullOrEmpty(domain)) 
                 return null;

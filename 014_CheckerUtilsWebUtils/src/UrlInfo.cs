@@ -7,7 +7,7 @@ namespace Checker.Utils.WebUtils
 {
     public class UrlInfo
     {
-        const string _srart_puny = "XN--";
+        const string _start_puny = "XN--";
 
         IdnMapping _mapping = new IdnMapping();
 
@@ -86,7 +86,7 @@ namespace Checker.Utils.WebUtils
                 // is (the cleared link is lowercase, so an "xn--" host goes through the mapping,
                 // which keeps it); a cleared link shorter than four characters throws and the
                 // input is returned unchanged.
-                if (ClearLink.Clear(url).IndexOf(_srart_puny, 0, 4) != -1)
+                if (ClearLink.Clear(url).IndexOf(_start_puny, 0, 4) != -1)
                 {
                     return result;
                 }

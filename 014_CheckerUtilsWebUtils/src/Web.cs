@@ -315,12 +315,12 @@ namespace Checker.Utils.WebUtils
             return url;
         }
 
-        public static Uri GetParsedUri(string url, string documentUrl, string metabaseUrl)
+        public static Uri GetParsedUri(string url, string documentUrl, string baseUrl)
         {
             // An absolute base URL, such as from a base tag, takes precedence over the document's
             // own URL when resolving relative links.
             return new Uri(
-                new Uri(Uri.IsWellFormedUriString(metabaseUrl, UriKind.Absolute) ? metabaseUrl : documentUrl), url
+                new Uri(Uri.IsWellFormedUriString(baseUrl, UriKind.Absolute) ? baseUrl : documentUrl), url
             );
         }
         

@@ -193,8 +193,8 @@ options: --param CODE (repeatable)  --threads N  --delay MS  --attempts N  --pro
             foreach (var property in result.GetType().GetProperties())
             {
                 object value = property.GetValue(result, null);
-                if (value is Image)
-                    json[property.Name] = ((Image)value).Width + "x" + ((Image)value).Height;
+                if (value is Image image)
+                    json[property.Name] = image.Width + "x" + image.Height;
                 else if (value is IPAddress)
                     json[property.Name] = value.ToString();
                 else

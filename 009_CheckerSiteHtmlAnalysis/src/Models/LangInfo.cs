@@ -36,8 +36,8 @@ namespace Checker.Site.HtmlAnalysis.Models
         public int CompareTo(object obj)
         {
             // Any value that is not a LangInfo, or one with no codes, sorts before this one.
-            var projLang = obj as LangInfo;
-            if (projLang == null || projLang.LangCode == null || projLang.LangCode.Length == 0)
+            var other = obj as LangInfo;
+            if (other == null || other.LangCode == null || other.LangCode.Length == 0)
             {
                 return 1;
             }
@@ -48,7 +48,7 @@ namespace Checker.Site.HtmlAnalysis.Models
             }
             // Only the first code is compared, with culture-sensitive string ordering; later codes
             // never affect the sort.
-            return this.LangCode[0].CompareTo(projLang.LangCode[0]); 
+            return this.LangCode[0].CompareTo(other.LangCode[0]); 
         }
         #endregion
     }

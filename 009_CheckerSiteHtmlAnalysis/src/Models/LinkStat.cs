@@ -17,12 +17,12 @@ namespace Checker.Site.HtmlAnalysis.Models
         /// <summary>
         /// Конструктор с параметрами
         /// </summary>
-        /// <param name="_int">Количество внутренних ссылок</param>
-        /// <param name="_ext">Количество внешних ссылок</param>
-        public LinkStat(int _int, int _ext)
+        /// <param name="internal_count">Количество внутренних ссылок</param>
+        /// <param name="external_count">Количество внешних ссылок</param>
+        public LinkStat(int internal_count, int external_count)
         {
-            this.Internal = _int;
-            this.External = _ext;
+            this.Internal = internal_count;
+            this.External = external_count;
         }
         /// <summary>
         /// Количество внутренних ссылок
@@ -78,8 +78,8 @@ namespace Checker.Site.HtmlAnalysis.Models
         public int CompareTo(object obj)
         {
             // A null or non-LinkStat argument sorts after this one.
-            var probj = obj as LinkStat;
-            if (probj == null)
+            var other = obj as LinkStat;
+            if (other == null)
             {
                 return -1;
             }
@@ -94,11 +94,11 @@ namespace Checker.Site.HtmlAnalysis.Models
                     {
                         // Comparisons on int? are false when either side is null, so a null count
                         // ties with any value.
-                        if (this.Internal > probj.Internal)
+                        if (this.Internal > other.Internal)
                         {
                             return 1;
                         }
-                        else if (this.Internal < probj.Internal)
+                        else if (this.Internal < other.Internal)
                         {
                             return -1;
                         }
@@ -113,11 +113,11 @@ namespace Checker.Site.HtmlAnalysis.Models
                 case 2:
                 case 3:
                     {
-                        if (this.External > probj.External)
+                        if (this.External > other.External)
                         {
                             return 1;
                         }
-                        else if (this.External < probj.External)
+                        else if (this.External < other.External)
                         {
                             return -1;
                         }

@@ -92,13 +92,13 @@ namespace Checker.Site.HtmlAnalysis.Parser
             else result = string.Format("{0:D} {0}", respons_info.StatusCode);
             return result;
         }
-        private void ParseRedirects(string[] parameters, HtmlAnalysisData html_analiz, ResponsInfo respons_info)
+        private void ParseRedirects(string[] parameters, HtmlAnalysisData result, ResponsInfo respons_info)
         {
             // Without a redirect list, the redirect count and the redirect array are left at their
             // defaults.
             if (respons_info.Redirects == null) return;
-            if (parameters.Contains("38950259")) html_analiz.RedirectsCount = respons_info.Redirects.Count;
-            if (parameters.Contains("f8b00dc2")) html_analiz.Redirects = respons_info.Redirects.ToArray();
+            if (parameters.Contains("38950259")) result.RedirectsCount = respons_info.Redirects.Count;
+            if (parameters.Contains("f8b00dc2")) result.Redirects = respons_info.Redirects.ToArray();
         }
         private void ParseHead(HtmlAnalysisData result, HtmlNode root, string[] parameters)
         {
@@ -112,8 +112,7 @@ namespace Checker.Site.HtmlAnalysis.Parser
         }
         private void ParseLinks(HtmlAnalysisData result, HtmlNode root, string[] parameters, string domain)
         {
-            var query = "a[href]";
-            var links = root.QuerySelectorAll(query).ToList();
+            var links = root.QuerySelectorAll("a[href]").ToList();
             // A <base href> changes how relative links resolve, so it is passed along with the
             // document URL.
             string base_url = root.QuerySelector("base").IfNotNull(m => m.GetAttributeValue("href", null));
@@ -208,7 +207,7 @@ namespace Checker.Site.HtmlAnalysis.Parser
                 }
             }
         }
-        private IEnumerable<string> FilterLinks(IEnumerable<KeyValuePair<string, HtmlNode>> pairs, bool externalLinks, string seed)
+        private IEnumerable<string> FilterLinks(IEnumerable<KeyValuePair<string, HtmlNode>> pairs, bool externalLinks, string domain)
         {
             foreach (var item in pairs)
             {
@@ -219,7 +218,7 @@ namespace Checker.Site.HtmlAnalysis.Parser
                     // A link is kept when its "internal" result differs from externalLinks. So
                     // true keeps external links and false keeps internal ones. Links that fail the
                     // check are dropped from both counts.
-                    if (Web.UrlIsInternal(seed, href, _include_sub_domains) == externalLinks) continue;
+                    if (Web.UrlIsInternal(domain, href, _include_sub_domains) == externalLinks) continue;
                 }
                 catch { continue; }
                 yield return href;
@@ -251,24 +250,24 @@ namespace Checker.Site.HtmlAnalysis.Parser
                 // Only the path of the icon URL is used, resolved against the punycode page URL the
                 // page was read from. The icon is therefore requested from the page's own host.
                 var request = HttpWebRequest.Create(Web.GetParsedUri(favicoUri.AbsolutePath, url.URLPuny, null));
-                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var response = request.GetResponse())
                 using (var stream = response.GetResponseStream()) return GetBitmap(stream, favico.ToLower().EndsWith(".ico"));
             }
             catch { }
             return null;
         }
-        private Bitmap GetBitmap(Stream str, bool ico)
+        private Bitmap GetBitmap(Stream stream, bool ico)
         {
             // Cloning gives a bitmap that no longer depends on the response stream, which is
             // disposed right after this returns; the decoded original is released.
-            if (!ico) using (var bitmap = new Bitmap(str)) return bitmap.Clone() as Bitmap;
-            using (var mStrim = new MemoryStream())
+            if (!ico) using (var bitmap = new Bitmap(stream)) return bitmap.Clone() as Bitmap;
+            using (var memory_stream = new MemoryStream())
             {
                 // The response stream is copied into a seekable memory stream before the icon data
                 // is decoded.
-                str.CopyTo(mStrim);
-                mStrim.Seek(0, SeekOrigin.Begin);
-                using (var bitmap = new Bitmap(mStrim))
+                stream.CopyTo(memory_stream);
+                memory_stream.Seek(0, SeekOrigin.Begin);
+                using (var bitmap = new Bitmap(memory_stream))
                 using (var icon = Icon.FromHandle(bitmap.GetHicon()))
                     return icon.ToBitmap();
             }
@@ -280,14 +279,14 @@ namespace Checker.Site.HtmlAnalysis.Parser
             {
                 var docs = root.SelectNodes(_xpath_text);
                 if (docs == null || docs.Count == 0) return result_lang;
-                var c_td = new StringBuilder();
-                var ctext = GetTextPage(docs);
+                var letters = new StringBuilder();
+                var page_text = GetTextPage(docs);
                 // Digits and punctuation are dropped, so the language detector sees only letters
                 // and whitespace.
-                for (var i = 0; i < ctext.Length; i++) { if (Char.IsDigit(ctext[i])) continue; if (Char.IsLetter(ctext[i]) || Char.IsWhiteSpace(ctext[i])) c_td.Append(ctext[i]); }
+                for (var i = 0; i < page_text.Length; i++) { if (Char.IsDigit(page_text[i])) continue; if (Char.IsLetter(page_text[i]) || Char.IsWhiteSpace(page_text[i])) letters.Append(page_text[i]); }
                 // Only the first 2000 filtered characters are lowercased and analysed, which keeps
                 // detection time bounded on long pages.
-                result_lang = DetectLangNTextCat.DetectLanguage(c_td.ToString().Substring(0, c_td.Length > 2000 ? 2000 : c_td.Length).ToLower());
+                result_lang = DetectLangNTextCat.DetectLanguage(letters.ToString().Substring(0, letters.Length > 2000 ? 2000 : letters.Length).ToLower());
             }
             catch { }
             return result_lang;
